@@ -1,5 +1,4 @@
 using System;
-using System.Text;
 using System.Xml;
 using System.IO;
 using SevenZip.Compression.LZMA;

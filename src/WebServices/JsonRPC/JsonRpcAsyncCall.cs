@@ -45,20 +45,22 @@ namespace GalsaNia.Core.WebServices.JsonRPC
 			message.url = this.Service.BuildUrl(Url);
 			// The message's request id becomes the JSON-RPC id, which ties the body to the message
 			// it was created for.
-			message.postData = buildPostData(message.requestId, parameters);
+			message.originalParameters = parameters;
+			message.currentPostData = buildPostData(message.requestId, parameters);
+			message.BuildPostData();
 			// The method name also travels in a header, next to the copy in the body.
 			message.headers["X-JSON-RPC"] = Method;
 		}
 		
-		private string buildPostData(int requestId, params object[] parameters)
+		private WebMessagePostData buildPostData(int requestId, params object[] parameters)
 		{
-			JsonRpcCall call = new JsonRpcCall();
+			WebMessagePostData call = new WebMessagePostData();
 
 			call.method = this.Method;
 			call.id = requestId;
 			call.@params = parameters;
 
-			return RemoteServices.Converter.SerializeObject(call);
+			return call;
 		}
 	}
 }

@@ -1,0 +1,12 @@
+namespace GalsaNia.Core.WebServices.JsonRPC
+{
+	/// <summary>
+	/// The error of a JSON-RPC reply.
+	/// </summary>
+	public class JsonRpcError
+	{
+		public int code;
+		public string message;
+		public object[] data;
+	}
+}
