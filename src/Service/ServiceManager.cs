@@ -139,7 +139,7 @@ namespace GalsaNia.Core.Service
 
 		private ContainerEntry GetOrCreateEntry(Type service, string key)
 		{
-			ContainerEntry entry = GetEntry(service, key);
+			ContainerEntry entry = this.entries.FirstOrDefault(x => x.Service == service && x.Key == key);
 			if (entry == null)
 			{
 				entry = new ContainerEntry { Service = service, Key = key };
