@@ -46,13 +46,19 @@ namespace GalsaNia.Core.Tests
             }
         }
 
-        private static Listener Spatial(out SpatialModule spatial)
+        /// <summary>
+        /// An entity with a SpatialModule initialized at the given cell, and a listener whose calls
+        /// start after that.
+        /// </summary>
+        private static Listener Spatial(out SpatialModule spatial, int x, int y, CellSet localCells)
         {
             var entity = new GameEntity();
             spatial = new SpatialModule(entity);
             entity.Spatial = spatial;
             var listener = new Listener();
             entity.AddModule(listener);
+            spatial.Init(x, y, localCells);
+            listener.Calls.Clear();
             return listener;
         }
 
@@ -60,12 +66,12 @@ namespace GalsaNia.Core.Tests
         public void SpatialModuleInitSendsAMoveAndADeform()
         {
             SpatialModule spatial;
-            var listener = Spatial(out spatial);
+            var listener = Spatial(out spatial, 0, 0, new CellSet(0, 0, 1, 1));
 
             spatial.Init(2, 3, new CellSet(0, 0, 1, 1));
 
-            Assert.Equal(new[] { "moved [0:0][2:3]", "deformed " }, listener.Calls);
-            Assert.Equal(1, spatial.StateRevision);
+            Assert.Equal(new[] { "moved [0:0][2:3][0:0]", "deformed [0:0]" }, listener.Calls);
+            Assert.Equal(2, spatial.StateRevision);
             Assert.True(spatial.Occupies(Cell.GetCell(2, 3)));
         }
 
@@ -73,9 +79,7 @@ namespace GalsaNia.Core.Tests
         public void SpatialModuleMoveNotifiesOnlyAcrossACellBorder()
         {
             SpatialModule spatial;
-            var listener = Spatial(out spatial);
-            spatial.Init(0, 0, new CellSet(0, 0, 1, 1));
-            listener.Calls.Clear();
+            var listener = Spatial(out spatial, 0, 0, new CellSet(0, 0, 1, 1));
 
             spatial.Move(0.5f, 0.25f);
             spatial.Move(0.75f, 0);
@@ -89,9 +93,7 @@ namespace GalsaNia.Core.Tests
         public void SpatialModuleResetThatReshapesAndMovesRaisesTheRevisionByTwo()
         {
             SpatialModule spatial;
-            var listener = Spatial(out spatial);
-            spatial.Init(0, 0, new CellSet(0, 0, 1, 1));
-            listener.Calls.Clear();
+            var listener = Spatial(out spatial, 0, 0, new CellSet(0, 0, 1, 1));
             int revision = spatial.StateRevision;
 
             spatial.Reset(4, 4, new CellSet(0, 0, 2, 1));
@@ -108,9 +110,7 @@ namespace GalsaNia.Core.Tests
         public void SpatialModuleFlipFlipsTheLocalCells()
         {
             SpatialModule spatial;
-            var listener = Spatial(out spatial);
-            spatial.Init(1, 1, new CellSet(0, 0, 2, 1));
-            listener.Calls.Clear();
+            var listener = Spatial(out spatial, 1, 1, new CellSet(0, 0, 2, 1));
 
             spatial.Flip();
 
