@@ -4,7 +4,6 @@
  * WebExceptionStatus and the error text, and waits in a queue until Receive hands it, on the
  * caller's thread, to WebMessageManager.Update.
  */
-using System;
 using System.Collections.Concurrent;
 using System.Net;
 using System.Net.Http;
