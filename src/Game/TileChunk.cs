@@ -38,12 +38,7 @@ namespace GalsaNia.Core.Game
 		/// </summary>
 		public CellSet getRimCells()
 		{
-			var result = new CellSet();
-			for( int x = left; x <= right; ++x )
-				for( int y = top; y <= bottom; ++y )
-					if( get( x, y ) && !hasAllEdgeNeighbours( x, y ) )
-						result.Add( x, y );
-			return result;
+			return getShapeCells( false );
 		}
 
 		/// <summary>
@@ -51,12 +46,7 @@ namespace GalsaNia.Core.Game
 		/// </summary>
 		public CellSet getInnerCells()
 		{
-			var result = new CellSet();
-			for( int x = left; x <= right; ++x )
-				for( int y = top; y <= bottom; ++y )
-					if( get( x, y ) && hasAllEdgeNeighbours( x, y ) )
-						result.Add( x, y );
-			return result;
+			return getShapeCells( true );
 		}
 
 		/// <summary>
@@ -71,6 +61,16 @@ namespace GalsaNia.Core.Game
 					if( !get( x, y ) &&
 						( get( x - 1, y ) || get( x + 1, y ) || get( x, y - 1 ) || get( x, y + 1 ) ||
 						  ( withCorners && ( get( x - 1, y - 1 ) || get( x + 1, y - 1 ) || get( x - 1, y + 1 ) || get( x + 1, y + 1 ) ) ) ) )
+						result.Add( x, y );
+			return result;
+		}
+
+		private CellSet getShapeCells( bool inner )
+		{
+			var result = new CellSet();
+			for( int x = left; x <= right; ++x )
+				for( int y = top; y <= bottom; ++y )
+					if( get( x, y ) && hasAllEdgeNeighbours( x, y ) == inner )
 						result.Add( x, y );
 			return result;
 		}
