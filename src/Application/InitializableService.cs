@@ -88,6 +88,7 @@ namespace GalsaNia.Core.Application
         {
             DeInitializeSelf();
 	        CleanupSubscriptions();
+            if (_subscription != null) _subscription.Dispose();
             IsInitializedSelf = false;
             _initializing = false;
         }

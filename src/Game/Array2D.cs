@@ -127,7 +127,7 @@ namespace GalsaNia.Core.Game
 			for( int x = 0; x < _sizeX; ++x )
 			{
 				for( int y = 0; y < _sizeY; ++y )
-					if( _array[x + _sizeX * y].Equals(before) )
+					if( EqualityComparer<T>.Default.Equals( _array[x + _sizeX * y], before ) )
 						_array[x + _sizeX * y] = after;
 			}
 		}
@@ -333,15 +333,13 @@ namespace GalsaNia.Core.Game
 		{
 			int sign = 0;
 
-			if( ( x & int.MaxValue ) != 0 )
+			if( ( x & int.MinValue ) != 0 )
 				sign |= 0x1;
 
 			sign <<= 1;
 
-			if( ( x & int.MaxValue ) != 0 )
+			if( ( y & int.MinValue ) != 0 )
 				sign |= 0x1;
-
-			sign <<= 1;
 
 			x &= 32767;
 			y &= 32767;

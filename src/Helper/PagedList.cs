@@ -29,9 +29,10 @@ namespace GalsaNia.Core.Helper
             if (initialData != null)
                 foreach (var item in initialData)
                     Add(item);
+            rebuildSubset();
 
-            // Subscribes only after the initial items have been added, so from here on every edit
-            // of the list refreshes the page data.
+            // Subscribes only after the initial items have been added and the page data built for
+            // them, so from here on every edit of the list refreshes the page data.
             OnChanged += OnListChanged;
         }
 
@@ -69,10 +70,12 @@ namespace GalsaNia.Core.Helper
         /// <summary>
         /// The item count for the selected page is the full page size, minus any overshoot past the
         /// end of the list. For example, with 12 items, 5 per page and page 2: 15 &gt; 12, so 5 - 3
-        /// = 2. On an empty list the result is 0.
+        /// = 2. On an empty list the result is 0. A selected page that no longer exists, after
+        /// items were removed or the page size grew, moves to the last page first.
         /// </summary>
         void rebuildSubset()
         {
+            if (_selectedPageIndex > Math.Max(PageCount - 1, 0)) _selectedPageIndex = Math.Max(PageCount - 1, 0);
             // can not select more Items than Available
             PageItemCount = (SelectedPageIndex + 1) * ItemsPerPage > Count ? ItemsPerPage - ((SelectedPageIndex + 1) * ItemsPerPage - Count) : ItemsPerPage;
 
@@ -167,9 +170,9 @@ namespace GalsaNia.Core.Helper
                 if (isEndlessList)
                 {
                     // Unlike GetPageSubset, this does not use modulo: any negative value selects
-                    // the last page and any value past the end selects page 0. With 4 pages,
-                    // SelectPage(10) gives 0, not 2.
-                    if (value < 0) value = PageCount - 1;
+                    // the last page (page 0 when the list is empty) and any value past the end
+                    // selects page 0. With 4 pages, SelectPage(10) gives 0, not 2.
+                    if (value < 0) value = Math.Max(PageCount - 1, 0);
                     if (value > PageCount - 1) value = 0;
                 }
                 else

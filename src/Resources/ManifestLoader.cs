@@ -27,7 +27,7 @@ namespace GalsaNia.Core.Resources
 
 		public IEnumerator Handle(ResourceDefinition def, object data)
 		{
-			var encoding = new ASCIIEncoding();
+			var encoding = new UTF8Encoding();
 			var xml = encoding.GetString((byte[])data);
 			LoadManifest(xml);
 

@@ -23,7 +23,9 @@ namespace GalsaNia.Core.Resources
 			if (!_resources.ContainsKey(name))
 				return null;
 			var res = _resources[name];
-			res.typeHandler = _typeHandlers[res.type];
+			IResourceTypeHandler handler;
+			_typeHandlers.TryGetValue(res.type, out handler);
+			res.typeHandler = handler;
 			return res;
 		}
 

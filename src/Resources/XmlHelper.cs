@@ -90,7 +90,7 @@ namespace GalsaNia.Core.Resources
 
 		public IGraphSerializer FindChildNode(string name, string attribute, string value)
 		{
-			var node = xml.SelectSingleNode(string.Format("//{0}[@{1}={2}]", name, attribute, ToXPathLiteral(value))) as XmlElement;
+			var node = xml.SelectSingleNode(string.Format(".//{0}[@{1}={2}]", name, attribute, ToXPathLiteral(value))) as XmlElement;
 			if (node != null)
 				return new XmlHelper(node);
 			return null;
@@ -132,7 +132,7 @@ namespace GalsaNia.Core.Resources
 
 		public IEnumerable<IGraphSerializer> GetChildNodes()
 		{
-			foreach (XmlElement node in xml.ChildNodes)
+			foreach (XmlElement node in xml.ChildNodes.OfType<XmlElement>())
 			{
 				var aux = new XmlHelper(node);
 				yield return aux;
@@ -141,7 +141,8 @@ namespace GalsaNia.Core.Resources
 
 		public IGraphSerializer GetParent()
 		{
-			return new XmlHelper(xml.ParentNode as XmlElement);
+			var parent = xml.ParentNode as XmlElement;
+			return parent == null ? null : new XmlHelper(parent);
 		}
 
 		public IGraphSerializer CreateChildNode(string nodeName)

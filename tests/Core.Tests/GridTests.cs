@@ -166,6 +166,11 @@ namespace GalsaNia.Core.Tests
             array.fill(2);
             Assert.Equal(2, array.get(1, 6));
             Assert.Equal(1, clone.get(-1, 5));
+
+            var names = new Array2D<string>(2, 1);
+            names.set(1, 0, "a");
+            names.replace("a", "b");
+            Assert.Equal("b", names.get(1, 0));
         }
 
         [Fact]
@@ -175,6 +180,10 @@ namespace GalsaNia.Core.Tests
             Assert.Same(C(5, -2), C(3, -4).Translated(C(2, 2)));
             Assert.Same(C(-4, 3), C(3, -4).Flipped());
             Assert.Equal(5.0, C(0, 0).Distance(C(3, -4)));
+            Assert.Equal(32767, C(32767, 0).X);
+            Assert.Equal(-1, C(-1, 0).X);
+            Assert.Equal(-1, C(0, -1).Y);
+            Assert.Equal(32767, C(0, 32767).Y);
         }
 
         [Fact]

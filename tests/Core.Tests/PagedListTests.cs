@@ -19,6 +19,7 @@ namespace GalsaNia.Core.Tests
             list.SelectPage(2);
 
             Assert.Equal(3, list.PageCount);
+            Assert.Equal(5, new PagedList<int>(5, Enumerable.Range(0, 12)).PageItemCount);
             Assert.Equal(2, list.PageItemCount);
             Assert.Equal(new[] { 10, 11 }, list.Subset);
             Assert.Equal(new[] { 5, 6, 7, 8, 9 }, list.GetPageSubset(1));
@@ -49,6 +50,12 @@ namespace GalsaNia.Core.Tests
             Assert.Equal(0, list.SelectedPageIndex);
             Assert.Equal(new[] { 10, 11 }, list.GetPageSubset(-1));
             Assert.Equal(new[] { 5, 6, 7, 8, 9 }, list.GetPageSubset(4));
+
+            var empty = new PagedList<int>(5) { isEndlessList = true };
+            empty.PreviousPage();
+            empty.Add(1);
+            Assert.Equal(0, empty.SelectedPageIndex);
+            Assert.Equal(new[] { 1 }, empty.Subset);
         }
 
         [Fact]
@@ -68,6 +75,22 @@ namespace GalsaNia.Core.Tests
             Assert.Equal(3, list.PageItemCount);
             list.Clear();
             Assert.Equal(5, changes);
+        }
+
+        [Fact]
+        public void ASelectedPageThatNoLongerExistsMovesToTheLastPage()
+        {
+            var list = Twelve();
+            list.SelectPage(2);
+
+            list.RemoveAt(11);
+            list.RemoveAt(10);
+            Assert.Equal(1, list.SelectedPageIndex);
+            Assert.Equal(5, list.PageItemCount);
+
+            list.ItemsPerPage = 10;
+            Assert.Equal(0, list.SelectedPageIndex);
+            Assert.Equal(10, list.PageItemCount);
         }
     }
 }

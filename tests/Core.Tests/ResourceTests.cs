@@ -44,7 +44,7 @@ namespace GalsaNia.Core.Tests
             {
                 string root = Path.Combine(folder, "root.xml"), second = Path.Combine(folder, "second.xml"), leaf = Path.Combine(folder, "leaf.xml");
                 File.WriteAllText(leaf, "<manifest/>");
-                File.WriteAllText(second, "<manifest><resources>" + Resource("third", leaf, false) + Resource("fourth", leaf, false) + "</resources></manifest>");
+                File.WriteAllText(second, "<manifest><resources>" + Resource("third", leaf, false) + Resource("fourth-ä", leaf, false) + "</resources></manifest>");
                 File.WriteAllText(root, "<manifest><resources>" + Resource("second", second, true) + "</resources></manifest>");
                 var resources = new ResourceManager();
                 var manifestLoader = new ManifestLoader(_factory);
@@ -52,13 +52,13 @@ namespace GalsaNia.Core.Tests
                 resources.AddResourceTypeHandler("manifest", manifestLoader);
                 resources.AddResourceLoader("file", new FileResourceLoader());
 
-                resources.LoadResource("fourth");
+                resources.LoadResource("fourth-ä");
                 new FileResourceLoader().LoadResource(new ResourceDefinition { location = root, typeHandler = manifestLoader });
 
                 Assert.True(resources.IsPreloadDone);
                 Assert.Equal(ResourceState.Loaded, resources.GetResourceDefinition("second").state);
                 Assert.Equal(ResourceState.Unloaded, resources.GetResourceDefinition("third").state);
-                Assert.Equal(ResourceState.Loaded, resources.GetResourceDefinition("fourth").state);
+                Assert.Equal(ResourceState.Loaded, resources.GetResourceDefinition("fourth-ä").state);
                 Assert.Null(resources.GetResourceDefinition("fifth"));
                 resources.LoadResource("third");
                 Assert.Equal(ResourceState.Loaded, resources.GetResourceDefinition("third").state);
@@ -117,6 +117,7 @@ namespace GalsaNia.Core.Tests
             Assert.Equal("sub", root.GetChildNode("item/sub").Name);
             Assert.Equal("b", root.GetChildNode("item", 1).GetAttribute("name"));
             Assert.Equal(2, root.GetChildNodes().Count());
+            Assert.Single(_factory.CreateSerializer("a", "<a><!-- note --><b/></a>").GetChildNodes());
             Assert.NotNull(root.FindChildNode("item", "name", "it's"));
             Assert.Null(root.FindChildNode("item", "name", "c"));
 

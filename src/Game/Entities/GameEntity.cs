@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using GalsaNia.Core.Game.Entities.Modules;
 
 namespace GalsaNia.Core.Game.Entities
@@ -51,7 +52,7 @@ namespace GalsaNia.Core.Game.Entities
 
         public GameEntity()
         {
-            InstanceCount++;
+            Interlocked.Increment(ref InstanceCount);
         }
 
         public void AddModule(object module)
@@ -140,7 +141,7 @@ namespace GalsaNia.Core.Game.Entities
 
         ~GameEntity()
         {
-            InstanceCount--;
+            Interlocked.Decrement(ref InstanceCount);
             Dispose(false);
         }
 

@@ -5,6 +5,7 @@
  * the change.
  */
 using System.Collections.Generic;
+using System.Threading;
 using GalsaNia.Core.Messages;
 
 namespace GalsaNia.Core.Game.Entities.Modules
@@ -19,12 +20,12 @@ namespace GalsaNia.Core.Game.Entities.Modules
         public SpatialStatePublisherModule(IMessageBus messageBus)
         {
             _messageBus = messageBus;
-            InstanceCount++;
+            Interlocked.Increment(ref InstanceCount);
         }
 
         ~SpatialStatePublisherModule()
         {
-            InstanceCount--;
+            Interlocked.Decrement(ref InstanceCount);
         }
 
         public void OnSpatialMoved(Cell old, Cell @new, IEnumerable<Cell> oldOccupiedCells)
