@@ -146,11 +146,10 @@ namespace GalsaNia.Core.Game
 		/// <returns>A copy of the array.</returns>
 		public Array2D<T> clone()
 		{
-			Array2D<T> copy = new Array2D<T>(width, height, -_offsetX, -_offsetY)
+			return new Array2D<T>(width, height, -_offsetX, -_offsetY)
 			{
 				_array = (T[])_array.Clone()
 			};
-			return copy;
 		}
 
 		/// <summary>
@@ -305,9 +304,9 @@ namespace GalsaNia.Core.Game
 
 		private Cell( int x, int y )
 		{
-			if( x > 32767 )
+			if( x > short.MaxValue )
 				throw new ArgumentOutOfRangeException( "x" );
-			if( y > 32767 )
+			if( y > short.MaxValue )
 				throw new ArgumentOutOfRangeException( "y" );
 
 			X = x;
@@ -341,10 +340,10 @@ namespace GalsaNia.Core.Game
 			if( ( y & int.MinValue ) != 0 )
 				sign |= 0x1;
 
-			x &= 32767;
-			y &= 32767;
+			x &= short.MaxValue;
+			y &= short.MaxValue;
 
-			return sign << 30 | ( x & 32767 ) << 15 | y;
+			return sign << 30 | x << 15 | y;
 		}
 
 		/// <summary>
@@ -402,8 +401,7 @@ namespace GalsaNia.Core.Game
 		/// </summary>
 		public double Distance( double x, double y )
 		{
-			double dSqr = DistanceSqr( x, y );
-			return Math.Sqrt(dSqr);
+			return Math.Sqrt( DistanceSqr( x, y ) );
 		}
 
 		/// <summary>
@@ -415,9 +413,7 @@ namespace GalsaNia.Core.Game
 			double ys = Y - y;
 
 			//simple pythagoras theorem to calculate the distance.
-			double dSqr = xs * xs + ys * ys;
-
-			return dSqr;
+			return xs * xs + ys * ys;
 		}
 
 		/// <summary>
