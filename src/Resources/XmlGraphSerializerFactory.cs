@@ -12,8 +12,7 @@ namespace GalsaNia.Core.Resources
 			var xdoc = new XmlDocument();
 			var root = xdoc.CreateElement(rootnodename);
 			xdoc.AppendChild(root);
-			var helper =  new XmlHelper(root);
-			return helper;
+			return new XmlHelper(root);
 		}
 
 		public IGraphSerializer CreateSerializer(string rootnodename, string data)
@@ -21,8 +20,7 @@ namespace GalsaNia.Core.Resources
 			var xdoc = new XmlDocument();
 			xdoc.LoadXml(data);
 
-			var helper = new XmlHelper(xdoc[rootnodename]);
-			return helper;
+			return new XmlHelper(xdoc[rootnodename]);
 		}
 
 		public string PackBase64(IGraphSerializer dataNode)

@@ -125,8 +125,7 @@ namespace GalsaNia.Core.Resources
 		{
 			foreach (XmlElement node in xml.SelectNodes(xpath))
 			{
-				var aux = new XmlHelper(node);
-				yield return aux;
+				yield return new XmlHelper(node);
 			}
 		}
 
@@ -134,8 +133,7 @@ namespace GalsaNia.Core.Resources
 		{
 			foreach (XmlElement node in xml.ChildNodes.OfType<XmlElement>())
 			{
-				var aux = new XmlHelper(node);
-				yield return aux;
+				yield return new XmlHelper(node);
 			}
 		}
 
