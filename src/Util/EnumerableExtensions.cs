@@ -22,18 +22,18 @@ namespace GalsaNia.Core.Util
 			{
 				throw new ArgumentException("count > this.Count", "count");
 			}
-			var r = new Random();
-			var l = new List<int>(@this.Count);
-			for (int i = 0; i < @this.Count; i++) l.Add(i);
+			var random = new Random();
+			var indices = new List<int>(@this.Count);
+			for (int i = 0; i < @this.Count; i++) indices.Add(i);
 			// Each pick removes its index from the pool, so no position repeats; the count check
 			// runs only when enumeration starts.
 			while (count > 0)
 			{
-				var index = r.Next(l.Count);
-				var item = l[index];
-				l.RemoveAt(index);
+				var index = random.Next(indices.Count);
+				var itemIndex = indices[index];
+				indices.RemoveAt(index);
 				count--;
-				yield return @this[item];
+				yield return @this[itemIndex];
 			}
 		}
 	}
