@@ -17,7 +17,7 @@ namespace GalsaNia.Core.Game.Entities.Modules
         }
 
         /// <summary>
-        /// The shown spatial modules start their revision at 0 and only increment it, so -1 makes
+        /// Both spatial modules start their revision at 0 and only increment it, so -1 makes
         /// the first access rebuild.
         /// </summary>
         private int _spatialRevision = -1;
